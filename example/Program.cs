@@ -4,6 +4,7 @@
  * input and prints the next frame's transcript and the cursor's state.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,6 +15,9 @@ using UnityEngine;
 public class Session {
   readonly GameObject plugins = new();
   readonly ConfigEntry<KeyCode> menuKey;
+  readonly Dictionary<string, PlayerAvatar> players = new();
+  readonly Dictionary<string, PhysGrabObjectImpactDetector> items = new();
+  readonly ExtractionPoint extraction = new();
 
   public Session(string configPath) {
     RunManager.instance = new RunManager();   // the game is loaded before the plug-ins
@@ -28,6 +32,20 @@ public class Session {
     string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     string a = w.ElementAtOrDefault(1);
     switch (w.FirstOrDefault()) {
+      case "host": case "client": SemiFunc.host = w[0] == "host"; break;
+      case "join": players[a] = new PlayerAvatar(a); break;
+      case "item":
+        items[a] = new PhysGrabObjectImpactDetector {
+          physGrabObject = new PhysGrabObject { valuableObject = new ValuableObject { dollarValueCurrent = float.Parse(w[2]) } }
+        };
+        break;
+      case "grab": items[w[2]].physGrabObject.GrabStarted(new PhysGrabber { playerAvatar = players[a] }); break;
+      case "hit": items[a].BreakRPC(float.Parse(w[2])); break;
+      case "break": items[a].DestroyObject(); break;
+      case "haul": extraction.Extract(items[a].physGrabObject); break;
+      case "hurt": players[a].playerHealth.Hurt(int.Parse(w[2]), false); break;
+      case "die": players[a].PlayerDeath(-1); break;
+      case "level": RunManager.instance.ChangeLevel(a == "done", a == "failed"); break;
       case "key": Event.current = Event.KeyboardEvent(a ?? menuKey.Value.ToString()); break;
       case "click": StandIn.Click(string.Join(" ", w.Skip(1))); break;
       case "drag": StandIn.Drag(float.Parse(a), float.Parse(w[2])); break;

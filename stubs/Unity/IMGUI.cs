@@ -2,8 +2,8 @@
  * A stand-in for Unity's IMGUI, not a layout engine and no renderer: what a frame draws is written
  * as a text transcript. Each horizontal or vertical group is one line, labels are padded to their
  * width option, buttons show their number in the frame, drawn textures (rules) are a line of
- * dashes and each window starts with its place and size on the screen and its scale. StandIn is the host's side: it
- * runs a frame and takes the clicks and drags that the next frame sees.
+ * dashes and each window starts with its place and size on the screen and its scale. StandIn is
+ * the host's side: it runs a frame and takes the clicks and drags that the next frame sees.
  */
 using System;
 using System.Linq;
@@ -111,7 +111,10 @@ namespace UnityEngine {
       StandIn.drag = null;
     }
 
-    public static void DrawTexture(Rect at, Texture texture) => StandIn.Add(new string('-', 100));
+    // a rule across the window; one inside a group, such as a card's, is left out
+    public static void DrawTexture(Rect at, Texture texture) {
+      if (StandIn.depth == 0) StandIn.Add(new string('-', 100));
+    }
 
     public static void Label(Rect at, string text, GUIStyle style) =>
       StandIn.Add($"{StandIn.Plain(text)} (at {at.x:0},{at.y:0}, turned {matrix.angle:0}°)");
