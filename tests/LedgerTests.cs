@@ -11,6 +11,8 @@ public class LedgerTests {
     new Harmony(Plugin.Guid).UnpatchAll(Plugin.Guid);   // one plug-in per process, as BepInEx loads it
     Stats.Level = new();
     Stats.Run = new();
+    Tracker.HasRemote = false;
+    SemiFunc.host = true;
     string dir = Directory.CreateTempSubdirectory().FullName;
     File.WriteAllText(Path.Combine(dir, Plugin.Guid + ".cfg"), settings);
     return new Session(dir);

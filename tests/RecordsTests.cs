@@ -5,7 +5,7 @@ public class RecordsTests {
   const string Shift = "join Ann,join Bob,item gold 1000,item vase 500,item junk 300,grab Ann gold,hit gold 200,"
                      + "grab Bob vase,break vase,haul gold,hurt Ann 30,die Bob,break junk";
 
-  static Session Play(string settings = "") {
+  internal static Session Play(string settings = "") {
     Session s = LedgerTests.Start(settings);
     foreach (string line in Shift.Split(',')) s.Do(line);
     return s;
