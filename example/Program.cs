@@ -64,7 +64,12 @@ public class Session {
 
   static void Main() {
     Session session = new(Path.Combine("BepInEx", "config"));
-    for (string line; (line = Console.ReadLine()) != null;)
-      if (line.Trim().Length > 0) Console.WriteLine($"> {line}\n{session.Do(line)}\n");
+    for (string line; (line = Console.ReadLine()) != null;) {
+      try {
+        if (line.Trim().Length > 0) Console.WriteLine($"> {line}\n{session.Do(line)}\n");
+      } catch (KeyNotFoundException) {
+        Console.WriteLine($"> {line}\nno such semibot or item: join it or make it first\n");
+      }
+    }
   }
 }

@@ -44,6 +44,7 @@ internal static class Hooks {
   [HarmonyPatch("RunManager", "ChangeLevel"), HarmonyPostfix]
   static void LevelChanged(object __instance, bool completed, bool failed) {
     if (GameHelper.InLevel) {
+      heldBy.Clear();   // a new level has new items
       Stats.Level = new();
       if (ReflectionAccess.Get(__instance, "levelsCompleted") is 0) Stats.Run = new();
     }

@@ -35,6 +35,9 @@ public static class Paper {
     GUIStyle tab = Button(paper, Ink.Black, Ink.Shade, size);
     tab.border = new RectOffset(2, 2, 2, 2);
     tab.normal.background = Framed(paper, Ink.Black, 2);
+    // the chosen tab of a toolbar is shaded
+    tab.onNormal.background = Solid(Ink.Shade);
+    tab.onNormal.textColor = Ink.Black;
     return tab;
   }
 

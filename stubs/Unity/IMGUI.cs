@@ -25,7 +25,7 @@ namespace UnityEngine {
   }
 
   public class GUIStyle {
-    public GUIStyleState normal = new(), hover = new();
+    public GUIStyleState normal = new(), hover = new(), onNormal = new();
     public RectOffset padding, margin, border;
     public int fontSize;
     public FontStyle fontStyle;
