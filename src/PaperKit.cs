@@ -22,7 +22,7 @@ public static class Paper {
 
   public static GUIStyle Text(int size, Color ink, TextAnchor anchor = TextAnchor.MiddleLeft, bool bold = false, bool italic = false) =>
     new() { fontSize = size, normal = { textColor = ink }, alignment = anchor, richText = true, wordWrap = true,
-            fontStyle = bold ? italic ? FontStyle.BoldAndItalic : FontStyle.Bold : italic ? FontStyle.Italic : FontStyle.Normal };
+            fontStyle = bold ? FontStyle.Bold : italic ? FontStyle.Italic : FontStyle.Normal };
 
   public static GUIStyle Box(Color shade, int size, Color ink) {
     GUIStyle box = Text(size, ink);

@@ -11,8 +11,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 namespace UnityEngine {
-  public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter, MiddleRight }
-  public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+  public enum TextAnchor { MiddleLeft, MiddleCenter, MiddleRight }
+  public enum FontStyle { Normal, Bold, Italic }
 
   public class RectOffset {
     public int left, right, top, bottom;
