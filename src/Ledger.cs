@@ -5,7 +5,7 @@
  * current Book while a window is visible, and OnGUI draws one of two windows inside a scaled GUI
  * matrix. Window placement comes from the dock and free-position settings, and a detected drag
  * turns the dock into Free with the saved position. The cursor is freed while a window is usable
- * and locked again by the hotkey close or the X button.
+ * and locked again by the hotkey close, the X button or the review timing out.
  */
 using System;
 using System.Collections.Generic;
@@ -263,7 +263,8 @@ internal class Ledger : MonoBehaviour {
   void Update() {
     // inShopNow is only refreshed while a window shows, so it reflects the last refresh before the
     // review appeared.
-    if (review && !inShopNow && Time.realtimeSinceStartup >= reviewHideAt) review = false;
+    // Timing out gives the cursor back as the X does, unless the ledger is open over it.
+    if (review && !inShopNow && Time.realtimeSinceStartup >= reviewHideAt) { if (open) review = false; else CloseAll(); }
   }
 
   void LateUpdate() {

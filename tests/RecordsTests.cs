@@ -66,7 +66,7 @@ public class RecordsTests {
     foreach (string part in new[] { "FINAL INVOICE", "RUN TERMINATED", $"Nº {no + 1:0000}", "SELF-DESTRUCTS IN 5s", "cursor: free" })
       Assert.Contains(part, review);
     Assert.Contains("SELF-DESTRUCTS IN 2s", s.Do("wait 3"));
-    Assert.DoesNotContain("window", s.Do("wait 2"));
+    Assert.Equal("cursor: locked", s.Do("wait 2"));   // gone, and the cursor goes back to the game
 
     s.Do("level next");
     s.Do("level done");
