@@ -90,9 +90,9 @@ internal class Ledger : MonoBehaviour {
   string quip = "", reviewQuip = "";
   int shownInvoiceNo = 1;
   /// <summary>
-  /// total marks the "_world" line, which sorts last and is drawn in grey.
+  /// world marks the "_world" line, which sorts last and is drawn in grey.
   /// </summary>
-  readonly List<(string name, Line line, bool total)> rows = new();
+  readonly List<(string name, Line line, bool world)> rows = new();
   /// <summary>
   /// Reused accumulator for the TOTAL DUE row, zeroed and summed on every Refresh.
   /// </summary>
@@ -196,7 +196,7 @@ internal class Ledger : MonoBehaviour {
     foreach (KeyValuePair<string, Line> kv in book.Lines)
       rows.Add((Short(kv.Value.Name), kv.Value, kv.Key == "_world"));
     // the semibots by haul value, highest first; the world's own line sits at the bottom
-    rows.Sort((a, b) => a.total != b.total ? (a.total ? 1 : -1) : b.line.HaulMoney.CompareTo(a.line.HaulMoney));
+    rows.Sort((a, b) => a.world != b.world ? (a.world ? 1 : -1) : b.line.HaulMoney.CompareTo(a.line.HaulMoney));
 
     // The totals are summed from every row, including the world line, so world damage and breaks
     // count toward TOTAL DUE.
@@ -215,7 +215,7 @@ internal class Ledger : MonoBehaviour {
 
     awards.Clear();   // the CEO's nonsense, as Official Commendations and Written Warnings
     // Awards consider only semibot rows, never the world line.
-    List<(string name, Line l, bool total)> staff = rows.Where(r => !r.total).ToList();
+    List<(string name, Line l, bool world)> staff = rows.Where(r => !r.world).ToList();
     if (staff.Count > 0) {
       (string name, Line l, bool) best = staff.OrderByDescending(r => r.l.HaulMoney).First();
       if (best.l.HaulMoney > 0)
@@ -552,14 +552,14 @@ internal class Ledger : MonoBehaviour {
     }
 
     for (int n = 0; n < rows.Count; n++) {
-      (string name, Line l, bool total) = rows[n];
+      (string name, Line l, bool world) = rows[n];
       // For example, 5000 hauled minus 1200 damage and 800 broken gives a net of 3000; a negative
       // net turns red, except on the grey world line.
       float net = l.HaulMoney - l.DamageMoney - l.BrokenMoney;
 
       GUILayout.BeginHorizontal();
-      Cell(total ? name : "<b>" + name + "</b>", 0, total ? cellGreyLeft : cellLeft);
-      GUIStyle c = total ? cellGrey : cell;
+      Cell(world ? name : "<b>" + name + "</b>", 0, world ? cellGreyLeft : cellLeft);
+      GUIStyle c = world ? cellGrey : cell;
       Cell(l.Hits.ToString(), 1, c);
       Cell(Money(l.DamageMoney), 2, c);
       Cell(l.Broken.ToString(), 3, c);
@@ -567,9 +567,9 @@ internal class Ledger : MonoBehaviour {
       Cell(l.Hauled.ToString(), 5, c);
       Cell(Money(l.HaulMoney), 6, c);
       // The world line shows dashes for HP and deaths, although Total still adds its values in.
-      Cell(total ? "–" : l.HpLost.ToString(), 7, c);
-      Cell(total ? "–" : l.Deaths.ToString(), 8, c);
-      Cell(total ? Net(net) : "<b>" + Net(net) + "</b>", 9, total ? cellGrey : net < 0 ? cellRed : cell);
+      Cell(world ? "–" : l.HpLost.ToString(), 7, c);
+      Cell(world ? "–" : l.Deaths.ToString(), 8, c);
+      Cell(world ? Net(net) : "<b>" + Net(net) + "</b>", 9, world ? cellGrey : net < 0 ? cellRed : cell);
       GUILayout.EndHorizontal();
       // Rules go only between rows, never after the last one.
       if (n < rows.Count - 1) Paper.Rule(Ink.Rule, 1, 2, 3, 8);
