@@ -311,22 +311,20 @@ internal class Ledger : MonoBehaviour {
     // W and H are the screen size in scaled units; at scale 1.5 on a 1920×1080 screen, W is 1280
     // and H is 720.
     float s = Scale, W = Screen.width / s, H = Screen.height / s;
-    float width = Width, height = lastHeight, edge = Margin;
     // For example, at scale 1 on a 1920-wide screen, midX is (1920 - 920) / 2 = 500 and rightX is
     // 1920 - 920 - 16 = 984.
-    float midX = (W - width) / 2;                   // centred horizontally
-    float rightX = W - width - Margin;              // against the right edge
-    float topY = edge;
-    float middleY = (H - height) / 2;               // centred vertically
-    float bottomY = H - height - Margin;            // against the bottom edge
+    float midX = (W - Width) / 2;                   // centred horizontally
+    float rightX = W - Width - Margin;              // against the right edge
+    float middleY = (H - lastHeight) / 2;           // centred vertically
+    float bottomY = H - lastHeight - Margin;        // against the bottom edge
 
     (float x, float y) = Plugin.WindowDock.Value switch {
-      Dock.TopLeft      => (edge,   topY),
-      Dock.TopCenter    => (midX,   topY),
-      Dock.TopRight     => (rightX, topY),
-      Dock.MiddleLeft   => (edge,   middleY),
+      Dock.TopLeft      => (Margin, Margin),
+      Dock.TopCenter    => (midX,   Margin),
+      Dock.TopRight     => (rightX, Margin),
+      Dock.MiddleLeft   => (Margin, middleY),
       Dock.MiddleRight  => (rightX, middleY),
-      Dock.BottomLeft   => (edge,   bottomY),
+      Dock.BottomLeft   => (Margin, bottomY),
       Dock.BottomCenter => (midX,   bottomY),
       Dock.BottomRight  => (rightX, bottomY),
       Dock.Free         => (Plugin.WindowX.Value / s, Plugin.WindowY.Value / s),
@@ -339,7 +337,7 @@ internal class Ledger : MonoBehaviour {
     // right and bottom edges.
     y = Mathf.Max(0, Math.Min(y, H - 60));
     // Stored so AfterWindow can compare the drawn window's position against the requested one.
-    placed = new Rect(x, y, width, 0);
+    placed = new Rect(x, y, Width, 0);
     return placed;
   }
 
